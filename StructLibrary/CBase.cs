@@ -33,7 +33,7 @@ namespace StructLibrary
     /// <summary>
     /// 多字节数值按 Reveb 的字节顺序
     /// </summary>
-    internal static byte[] Order(byte[] b)
+    public static byte[] Order(byte[] b)
     {
       if (BitConverter.IsLittleEndian == Reveb)
         Array.Reverse(b);

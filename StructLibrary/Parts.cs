@@ -166,6 +166,13 @@ namespace StructLibrary
       Max = max;
       Min = min;
     }
+    /// <summary>
+    /// 读数在范围中的位置，0..1
+    /// </summary>
+    public float ToLevel(float v)
+    {
+      return Math.Max(0, Math.Min(1, (v - Min) / (Max - Min)));
+    }
   }
 
   /// <summary>

@@ -19,7 +19,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using XUtility;
 using XUtility.Audio.Frame;
-using XUtility.Audio.Sub;
 
 namespace audio485
 {

@@ -10,8 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using XUtility;
 using XUtility.Audio.Frame;
-using XUtility.Control;
-using XUtility.Policy.Permission;
 using Application = System.Windows.Application;
 using Point = System.Windows.Point;
 

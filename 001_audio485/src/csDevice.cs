@@ -245,3 +245,12 @@ namespace audio485
     }
   }
 }
+
+namespace audio485
+{
+  public enum EDeviceType { Line612, BW806A, BW218A }
+  /// <summary>
+  /// The number after the last '|' of the product text.
+  /// </summary>
+  public enum EDeviceTypeExtand : short { BW806A = 0, BLA3AII, ACS1500MKII, BC17_18A, BW609A, BW609B, FBT6UCPROMKII }
+}

@@ -114,3 +114,13 @@ namespace audio485
         }
     }
 }
+
+namespace audio485
+{
+    /// <summary>
+    /// The level meter: UCPoint under the name its callers use.
+    /// </summary>
+    public class UCLevel : UCPoint
+    {
+    }
+}
