@@ -225,6 +225,8 @@ namespace audio485
         {
             cf_lpf.Maximum = cf_hpf.Maximum = Math.Log10(ClassXover.MAX_FC);
             cf_lpf.Minimum = cf_hpf.Minimum = Math.Log10(ClassXover.MIN_FC);
+            nud_lpf.Maximum = nud_hpf.Maximum = ClassXover.MAX_FC;
+            nud_lpf.Minimum = nud_hpf.Minimum = ClassXover.MIN_FC;
 
             foreach (var item1 in menuLpf.Items)
             {

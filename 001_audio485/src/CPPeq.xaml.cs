@@ -161,6 +161,10 @@ namespace audio485
         {
             cfFc.Maximum = Math.Log10(ClassXover.MAX_FC);
             cfFc.Minimum = Math.Log10(ClassXover.MIN_FC);
+            nudFc.Maximum = ClassXover.MAX_FC;
+            nudFc.Minimum = ClassXover.MIN_FC;
+            // The gain slider and box start from the graph's range.
+            MaxGain = cp.MaxGain; MinGain = cp.MinGain;
             rbFilter = new List<RadioButton> { df1, df2, df3, df4, df5, df6 };
             rbType = new List<RadioButton> { dbEQ, dbLpf, dbHpf };
             // This must come after rbFilter is built, because the setter ignores the value while

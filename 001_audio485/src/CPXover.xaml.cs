@@ -227,6 +227,8 @@ namespace audio485
             // the handlers convert back with 10^value.
             cf_lpf.Maximum = cf_hpf.Maximum = Math.Log10(ClassXover.MAX_FC);
             cf_lpf.Minimum = cf_hpf.Minimum = Math.Log10(ClassXover.MIN_FC);
+            nud_lpf.Maximum = nud_hpf.Maximum = ClassXover.MAX_FC;
+            nud_lpf.Minimum = nud_hpf.Minimum = ClassXover.MIN_FC;
             // The list order defines ChannelIndex and must match the DataDraws order.
             rbChannel = new List<RadioButton> { pb_lpf, pb_mpf, pb_hpf };
             foreach (var item in menuLpf.Items)

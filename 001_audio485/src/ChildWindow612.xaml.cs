@@ -923,7 +923,7 @@ namespace audio485
                 cPLimiters[i].Thr = Conf.Out[i].Limiter.Threshole.Value;
                 cPLimiters[i].Rel = (int)Conf.Out[i].Limiter.Release.Value;
                 cPLimiters[i].Att = (int)Conf.Out[i].Limiter.Attack.Value;
-                cPLimiters[i].Rat = (int)Conf.Out[i].Limiter.Ratio.Value;
+                cPLimiters[i].Rat = Conf.Out[i].Limiter.Ratio.Value;
                 cPLimiters[i].En = Conf.Out[i].Limiter.En.Enabled;
 
                 // The crossover, gain and polarity controls take the reversed channel number. EQ,

@@ -104,6 +104,59 @@ namespace audio485
                 }
             };
 
+            tbCurentControlPassword.PasswordChanged += (object sender, RoutedEventArgs e) =>
+            {
+                string key = CConfig.Config.W612ControlPassword;
+                PasswordBox box = sender as PasswordBox;
+                string newP = XUtility.CCrypto.ToMD5(box.Password);
+                box.Background = newP != key ? System.Windows.Media.Brushes.Red : System.Windows.Media.Brushes.White;
+            };
+            tbNewControlPassword.PasswordChanged += (object sender, RoutedEventArgs e) =>
+            {
+                PasswordBox box = sender as PasswordBox;
+                string newP = box.Password;
+                box.Background = string.IsNullOrEmpty(newP) ? System.Windows.Media.Brushes.Red : System.Windows.Media.Brushes.White;
+            };
+            tbConfirmControlPassword.PasswordChanged += (object sender, RoutedEventArgs e) =>
+            {
+                string n1 = tbNewControlPassword.Password;
+                PasswordBox box = sender as PasswordBox;
+                string n2 = box.Password;
+                box.Background = n1 != n2 ? System.Windows.Media.Brushes.Red : System.Windows.Media.Brushes.White;
+            };
+            btApplyControlPassword.Click += (object sender, RoutedEventArgs e) =>
+            {
+                string old = CConfig.Config.W612ControlPassword;
+                string p1 = CCrypto.ToMD5(tbCurentControlPassword.Password);
+                string p2 = CCrypto.ToMD5(tbNewControlPassword.Password);
+                string p3 = CCrypto.ToMD5(tbConfirmControlPassword.Password);
+                if (old == p1 && p2 == p3 && !string.IsNullOrEmpty(p3))
+                {
+                    CConfig.Config.W612ControlPassword = p3;
+                    CFile.SaveConfig<CConfig>(CConfig.Config);
+                    System.Windows.Forms.MessageBox.Show("Succed!");
+                    tbCurentControlPassword.Clear();
+                    tbNewControlPassword.Clear();
+                    tbConfirmControlPassword.Clear();
+                    tbCurentControlPassword.Background = tbNewControlPassword.Background = tbConfirmControlPassword.Background = System.Windows.Media.Brushes.White;
+                }
+            };
+
+            // List position is the EQ mode index sent to the device and used to index ConfMode.
+            cpEQ.btFactory.Visibility = Visibility.Hidden;
+            MenuLeft = new List<RadioButton> { rbEQModeDefault, rbEQModeMusic, rbEQModeDance, rbEQModeSpeech, rbEQModeUser };
+            foreach (var item in MenuLeft)
+            {
+                item.Click += (object sender, RoutedEventArgs e) =>
+                {
+                    int index = MenuLeft.IndexOf(sender as RadioButton);
+                    if (Info.EQMode.Mode.Value != index)
+                    {
+                        cpEQ.SetMenuSelectIndex(index);
+                        SetMenuIndexAndSend(index);
+                    }
+                };
+            }
 
         }
         /// <summary>
@@ -177,6 +230,7 @@ namespace audio485
                 if (this.Info.EQMode.Mode.Value != 4)
                 {
                     cpEQ.SetMenuSelectIndex(this.Info.EQMode.Mode.Value = 4);
+                    SetMenuSelectIndex(4);
                 }
                 Conf.InEQ.AllEQ[item.Index].Type.Value = (byte)item.Type;
                 Conf.InEQ.AllEQ[item.Index].Fc.Value = item.Fc;
@@ -310,8 +364,37 @@ namespace audio485
             cpLimit.En = Conf.InLimiter.En.Enabled;
 
             cpEQ.SetCh(Conf.InEQ.AllQ, Conf.InEQ.AllGain, Conf.InEQ.AllFc, Conf.InEQ.AllEn, Conf.InEQ.AllType);
+            cpEQ.SetMenuSelectIndex(Info.EQMode.Mode.Value);
+            SetMenuSelectIndex(Info.EQMode.Mode.Value);
 
             MainWindow.WriteFrame.Raise = true;
+        }
+
+        List<RadioButton> MenuLeft;
+        /// <summary>
+        /// Sends the mode index, then shows that mode's stored input EQ (the curve is not sent).
+        /// </summary>
+        private void SetMenuIndexAndSend(int index)
+        {
+            Info.EQMode.Mode.Value = (byte)index;
+            CFrameVele frame = new CFrameVele
+            {
+                IP地址 = Conf.IPAddress,
+                发送方向 = EDir.Set,
+                数据类型 = EDataType.Information,
+                数据偏移 = Info.EQMode.数据偏移,
+                数据内容 = Info.EQMode.Bytes.ToArray(),
+            };
+            raiseEvent(frame);
+            for (int k = 0; k < Conf.InEQ.AllEQ.Count; k++)
+            {
+                ConfMode[index].InEQ.AllEQ[k].CopyTo(Conf.InEQ.AllEQ[k]);
+            }
+            cpEQ.SetCh(Conf.InEQ.AllQ, Conf.InEQ.AllGain, Conf.InEQ.AllFc, Conf.InEQ.AllEn, Conf.InEQ.AllType);
+        }
+        private void SetMenuSelectIndex(int index)
+        {
+            MenuLeft[index].IsChecked = true;
         }
 
 

@@ -13,6 +13,7 @@ namespace audio485.Tests
     [Fact]
     public void ScanFindsEachDeviceAndMovesAClashingAddress()
     {
+      CConfig.Config.Address.Clear();
       var port = new FakePort();
       port.Replies.Enqueue(FakePort.Reply(EDataType.Information, 7, DeviceTests.InfoBlock(0x11, 7, "bla-line612"))
         .Concat(FakePort.Reply(EDataType.Information, 7, DeviceTests.InfoBlock(0x22, 7, "bw26-806a"))).ToArray());
