@@ -129,9 +129,7 @@ namespace audio485
         {
             foreach (var tile in tiles.Where(x => x.Online))
             {
-                var levels = tile.DeviceType == EDeviceType.Line612 ? tile.ConfLine612[0].Levels
-                    : tile.DeviceType == EDeviceType.BW806A ? tile.ConfLine806[0].Levels : tile.ConfBW218A[0].Levels;
-                float[] v = CDeviceLink.ReadLevels(WriteFrame, tile.DeviceAddress, levels);
+                float[] v = CDeviceLink.ReadLevels(WriteFrame, tile.DeviceAddress, tile.UCDevice.Levels);
                 if (v == null)
                 {
                     tile.Online = false;

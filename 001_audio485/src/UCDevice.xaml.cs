@@ -1,3 +1,4 @@
+using StructLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,14 +37,21 @@ namespace audio485
     public bool Online { get; set; }
 
     /// <summary>
-    /// The input meter's range of the device's type.
+    /// The meter ranges of the device's type.
+    /// </summary>
+    public CLevel[] Levels
+    {
+      get => DeviceType == EDeviceType.Line612 ? ConfLine612.First().Levels
+        : DeviceType == EDeviceType.BW806A ? ConfLine806.First().Levels : ConfBW218A.First().Levels;
+    }
+
+    /// <summary>
+    /// The input meter's range.
     /// </summary>
     public void SetLevelUBound()
     {
-      var level = DeviceType == EDeviceType.Line612 ? ConfLine612.First().Levels[0]
-        : DeviceType == EDeviceType.BW806A ? ConfLine806.First().Levels[0] : ConfBW218A.First().Levels[0];
-      ScaleUp = level.Max;
-      ScaleDown = level.Min;
+      ScaleUp = Levels[0].Max;
+      ScaleDown = Levels[0].Min;
     }
 
     public void RaiseEvent(CFrameVele frame, IUCDevice device)
