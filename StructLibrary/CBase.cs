@@ -17,16 +17,8 @@ namespace StructLibrary
     /// </summary>
     public static bool Reveb { get; set; } = true;
     public ushort 数据偏移 { get; set; }
-    public EInOut InOut { get; }
-    public byte Channel { get; }
-    public byte Index { get; }
     public CBase() { }
-    public CBase(EInOut io, byte channel, byte index)
-    {
-      InOut = io;
-      Channel = channel;
-      Index = index;
-    }
+    public CBase(EInOut io, byte channel, byte index) { }
     public virtual List<byte> Bytes { get { return new List<byte>(); } set { } }
     public virtual string ToHumanString() { return ToString(); }
 

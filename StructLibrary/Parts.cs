@@ -10,13 +10,9 @@ namespace StructLibrary
   /// </summary>
   public class CPink : CPart
   {
-    public float Max { get; }
-    public float Min { get; }
     public CFloat Level;
     public CPink(EInOut io, byte channel, float max, float min, float def) : base(io, channel)
     {
-      Max = max;
-      Min = min;
       Level = new CFloat(def);
     }
     protected override CValue[] Values => new CValue[] { Level };
@@ -27,15 +23,11 @@ namespace StructLibrary
   /// </summary>
   public class CGain : CPart
   {
-    public float Max { get; }
-    public float Min { get; }
     public CFloat Gain;
     public CBool Pol_ = new CBool();
     public CBool Mute = new CBool();
     public CGain(EInOut io, byte channel, float max, float min, float def) : base(io, channel)
     {
-      Max = max;
-      Min = min;
       Gain = new CFloat(def);
     }
     protected override CValue[] Values => new CValue[] { Gain, Pol_, Mute };
@@ -49,12 +41,10 @@ namespace StructLibrary
     public CUShort Fc;
     public CByte Type;
     public CBool En = new CBool(true);
-    public bool IsHpf { get; }
     public CHlpf(ushort fc, EInOut io, byte type, byte hpf) : base(io, 0)
     {
       Fc = new CUShort(fc);
       Type = new CByte(type);
-      IsHpf = hpf == 1;
     }
     protected override CValue[] Values => new CValue[] { Fc, Type, En };
   }
