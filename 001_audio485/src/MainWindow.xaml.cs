@@ -66,18 +66,22 @@ namespace audio485
                 {
                     case EDeviceType.Line612:
                         tile.ConfLine612.AddRange(CDeviceLink.Confs(WriteFrame, ip, () => new CConfLine612(), out online));
+                        tile.Mute = tile.ConfLine612[0].InVol.Mute.Enabled;
                         tile.ConfLine806.Add(new CConfLine806());
                         break;
                     case EDeviceType.BW806A:
                         tile.ConfLine806.AddRange(CDeviceLink.Confs(WriteFrame, ip, () => new CConfLine806(), out online));
+                        tile.Mute = tile.ConfLine806[0].InVol.Mute.Enabled;
                         break;
                     default:
                         tile.ConfBW218A.AddRange(CDeviceLink.Confs(WriteFrame, ip, () => new CConfBW218A(), out online));
+                        tile.Mute = tile.ConfBW218A[0].InVol.Mute.Enabled;
                         tile.ConfLine806.Add(new CConfLine806());
                         break;
                 }
                 tile.Init(info, info.DeviceType, info.DeviceTypeExtand);
                 tile.Title = "INPUT";
+                ((IUCDevice)tile).Coordinate = tile.ScaleUp + "," + tile.ScaleDown;
                 tile.Online = online;
                 tile.UCDevice.FrameRaised += (s, dev) => WriteFrame.Write((CFrameVele)s);
                 tile.btMenu.Click += (s, a) => openPanel(tile);
