@@ -102,10 +102,12 @@ namespace audio485
       var m = Address.Find(x => x.Mac == mc);
       if (m != null)
       {
-        if (ip > 0)
+        // A default IP held by another device seen this session is not taken, so the MAC keeps
+        // its own IP.
+        if (ip > 0 && !Address.Exists(x => x.Mac != mc && x.IP == ip && x.Used))
         {
           m.IP = ip;
-          // Passing mc makes this MAC keep the new IP over any other entry that holds it.
+          // Passing mc makes this MAC keep the new IP over any entry not in use that holds it.
           删除重复IP项(mc);
         }
         m.Used = true;

@@ -22,6 +22,7 @@ namespace audio485.Tests
       config.AddDevice("A", "1.1.1.1");
       config.AddDevice("B", "1.1.1.3");
       Assert.Equal(2, config.AddDevice("C", "1.1.1.3").IP);
+      Assert.Equal(2, config.AddDevice("C", "1.1.1.1").IP);
       Assert.Equal(4, config.AddDevice("D", "1.1.1.255").IP);
     }
 
