@@ -189,8 +189,9 @@ namespace audio485
                 var eq = cp[i];
                 if (t == 0)
                 {
-                    cfQ.Value = eq.tQ_PEQ;
+                    // The bounds are widened first, so a PEQ Q above 2 is not clamped.
                     setQmVal();
+                    cfQ.Value = eq.tQ_PEQ;
                 }
                 else if (t > 0)
                 {

@@ -33,12 +33,12 @@ namespace audio485
         /// <summary>
         /// LowPass频率
         /// </summary>
-        public ushort FcL { get => (ushort)Math.Pow(10, cf_lpf.Value); }
+        public ushort FcL { get => (ushort)Math.Round(Math.Pow(10, cf_lpf.Value)); }
 
         /// <summary>
         /// HighPass频率
         /// </summary>
-        public ushort FcH { get => (ushort)Math.Pow(10, cf_hpf.Value); }
+        public ushort FcH { get => (ushort)Math.Round(Math.Pow(10, cf_hpf.Value)); }
 
         /// <summary>
         /// LowPass类型
@@ -345,7 +345,7 @@ namespace audio485
                 if (v != cx.DataDraws[i].Lpf.Fc)
                 {
                     cx.DataDraws[i].Lpf.Fc = v;
-                    cx.DataDraws[i].Lpf.En = cx.DataDraws[i].Lpf.Fc < ClassXover.MAX_FC;
+                    if (cx.AutoEnabled) cx.DataDraws[i].Lpf.En = cx.DataDraws[i].Lpf.Fc < ClassXover.MAX_FC;
                     cx.ReDraw(false, true, i);
                     raiseLpf();
                 }
@@ -354,9 +354,10 @@ namespace audio485
             {
                 var i = ChannelIndex;
                 // The gain is rounded to the box's one decimal place, and moves under one
-                // Increment are ignored, so 1.04 against a stored 1.0 changes nothing.
+                // Increment are ignored, so 1.04 against a stored 1.0 changes nothing. The difference
+                // is rounded too, as the float gain 0.1 against 0.2 differs by just under 0.1.
                 var v = Math.Round(cf_gain.Value, nud_gain.DecimalPlaces);
-                if (Math.Abs(cx.DataDraws[i].Gain - v) >= nud_gain.Increment) {
+                if (Math.Abs(Math.Round(cx.DataDraws[i].Gain - v, nud_gain.DecimalPlaces)) >= nud_gain.Increment) {
                     cx.DataDraws[i].Gain = (float)v;
                     cx.ReDraw(true, true, i);
                     nud_gain.Value = v;
