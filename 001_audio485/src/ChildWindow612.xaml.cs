@@ -1182,10 +1182,19 @@ namespace audio485
             }
             var f = Interaction.InputBox("Input New File Name:", "Rename", n).Trim();
             if (String.IsNullOrEmpty(f)) { return; }
-            var d = Path.Combine(tbDir.Text, f + lbFiles.Tag.ToString());
-            // File.Move throws if a file with the new name already exists. The list entry is
+            // File.Move throws if a file with the new name already exists, and Path.Combine if the
+            // name holds invalid characters: the list then stays as it is. The list entry is
             // replaced in place rather than reloaded, so the selection index stays the same.
-            File.Move(p, d);
+            try
+            {
+                var d = Path.Combine(tbDir.Text, f + lbFiles.Tag.ToString());
+                File.Move(p, d);
+            }
+            catch
+            {
+                MessageBox.Show("Rename Fail!");
+                return;
+            }
             // The old entry is removed and the new name is inserted at the same position, so list
             // order does not change until the next ShowFileList.
             lbFiles.Items.RemoveAt(i);

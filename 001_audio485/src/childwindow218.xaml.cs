@@ -559,9 +559,18 @@ namespace audio485
             string name2 = Microsoft.VisualBasic.Interaction.InputBox("Input New File Name:", "Rename", name);
             name2 = name2.Trim();
             if (string.IsNullOrEmpty(name2)) { return; }
-            string f2 = Path.Combine(tbDir.Text, name2 + lbFiles.Tag.ToString());
-            // File.Move throws if a file with the new name already exists.
-            File.Move(f, f2);
+            // File.Move throws if a file with the new name already exists, and Path.Combine if the
+            // name holds invalid characters: the list then stays as it is.
+            try
+            {
+                string f2 = Path.Combine(tbDir.Text, name2 + lbFiles.Tag.ToString());
+                File.Move(f, f2);
+            }
+            catch
+            {
+                MessageBox.Show("Rename Fail!");
+                return;
+            }
 
             // The list entry is replaced in place rather than the folder being reloaded.
             lbFiles.Items.RemoveAt(idx);

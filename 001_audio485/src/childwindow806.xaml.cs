@@ -343,11 +343,19 @@ namespace audio485
             {
                 return;
             }
-            string newPath = Path.Combine(tbDir.Text, newName + lbFiles.Tag.ToString());
             // File.Move throws if newPath already exists or the name holds invalid path
-            // characters, and nothing here catches it. Only the .bg8 file is renamed, not the
+            // characters: the list then stays as it is. Only the .bg8 file is renamed, not the
             // folder SaveA wrote.
-            File.Move(oldPath, newPath);
+            try
+            {
+                string newPath = Path.Combine(tbDir.Text, newName + lbFiles.Tag.ToString());
+                File.Move(oldPath, newPath);
+            }
+            catch
+            {
+                MessageBox.Show("Rename Fail!");
+                return;
+            }
             lbFiles.Items.RemoveAt(index);
             lbFiles.Items.Insert(index, newName);
         }
