@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -52,7 +53,7 @@ namespace WpfUI
         /// </summary>
         public static readonly DependencyProperty MinimumProperty =
             DependencyProperty.Register(
-                "MinValue",
+                "Minimum",
                 typeof(double),
                 typeof(NumericUpDown),
                 new FrameworkPropertyMetadata(
@@ -78,7 +79,7 @@ namespace WpfUI
 
         public static readonly DependencyProperty MaximumProperty =
             DependencyProperty.Register(
-                "MaxValue",
+                "Maximum",
                 typeof(double),
                 typeof(NumericUpDown),
                 new FrameworkPropertyMetadata(
@@ -107,7 +108,7 @@ namespace WpfUI
         /// </summary>
         public static readonly DependencyProperty LBoundProperty =
             DependencyProperty.Register(
-                "LBoundValue",
+                "LBound",
                 typeof(double),
                 typeof(NumericUpDown),
                 new FrameworkPropertyMetadata(
@@ -130,7 +131,7 @@ namespace WpfUI
 
         public static readonly DependencyProperty UBoundProperty =
             DependencyProperty.Register(
-                "UBoundValue",
+                "UBound",
                 typeof(double),
                 typeof(NumericUpDown),
                 new FrameworkPropertyMetadata(
@@ -158,7 +159,7 @@ namespace WpfUI
         /// </summary>
         public static readonly DependencyProperty DecimalPlacesProperty =
             DependencyProperty.Register(
-                "Decimation",
+                "DecimalPlaces",
                 typeof(int),
                 typeof(NumericUpDown),
                 new FrameworkPropertyMetadata(
@@ -233,7 +234,8 @@ namespace WpfUI
         /// <summary>
         /// Strips everything but digits, '.' and '-', so the unit suffix drops out before parsing.
         /// For example, "12.5mm" becomes "12.5". A Unit containing these characters would therefore
-        /// change the parsed number.
+        /// change the parsed number. The culture's decimal separator, which UpdateText writes, is read
+        /// as '.' first, so "3,50mm" in a comma culture parses as 3.5.
         /// </summary>
         static Regex reg = new Regex(@"[^.\d-]+");
         private void CheckBoxes()
@@ -242,7 +244,7 @@ namespace WpfUI
             // On a parse failure, or when the text matches the current Value, only the text is
             // redrawn. For example, "1-2" fails to parse and the typed text is replaced by the
             // formatted Value.
-            if (double.TryParse(reg.Replace(Text, ""), out val) && Value != val)
+            if (double.TryParse(reg.Replace(Text.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, "."), ""), NumberStyles.Float, CultureInfo.InvariantCulture, out val) && Value != val)
                 Value = Math.Max(Minimum, Math.Min(Maximum, val)); // value changed
             UpdateText();
         }
