@@ -31,9 +31,9 @@ namespace audio485
         // 是否是高通
         public bool IsHPF
         {
-            // The HPF and LPF controls share one grid cell, so only one set is visible. After
-            // ShowLock hides pb_hpf, this reads false.
-            get => pb_hpf.Visibility == Visibility.Visible;
+            // The HPF and LPF controls share one grid cell, so only one set is visible. The slider
+            // is read, as ShowLock hides pb_hpf.
+            get => cf_hpf.Visibility == Visibility.Visible;
             set
             {
                 nud_lpf.Visibility = cf_lpf.Visibility = pb_lpf.Visibility = bt_lpf.Visibility = value ? Visibility.Hidden : Visibility.Visible;
@@ -42,13 +42,13 @@ namespace audio485
         }
 
         // 低通频率
-        public ushort FcL => (ushort)Math.Pow(10, cf_lpf.Value);
+        public ushort FcL => (ushort)Math.Round(Math.Pow(10, cf_lpf.Value));
 
         // 高通频率
         public ushort FcH
         {
             // The sliders hold log10 of the frequency in Hz, so 3.0 means 1000 Hz.
-            get => (ushort)Math.Pow(10, cf_hpf.Value);
+            get => (ushort)Math.Round(Math.Pow(10, cf_hpf.Value));
             set
             {
                 // Fc is written before the slider so the slider handler finds no change and raises
@@ -387,7 +387,7 @@ namespace audio485
                 // Rounding to the spinner's decimals means a move that rounds to the stored gain
                 // raises no GainChange.
                 double v = Math.Round(cf_gain.Value, nud_gain.DecimalPlaces);
-                if (v != cx.DataDraws[0].Gain)
+                if (v != Math.Round(cx.DataDraws[0].Gain, nud_gain.DecimalPlaces))
                 {
                     cx.DataDraws[0].Gain = (float)v;
                     cx.ReDraw(true, true, 0);

@@ -75,7 +75,7 @@ namespace audio485
       get
       {
         List<byte> ls = new List<byte>();
-        ls.AddRange(BitConverter.GetBytes(powerOnCnt));
+        ls.AddRange(unitity.Reverse(BitConverter.GetBytes(powerOnCnt), 0, 4));
         ls.AddRange(id.Bytes);
         ls.AddRange(Mac);
         ls.AddRange(cv);
@@ -239,8 +239,8 @@ namespace audio485
       ls.Add("serial number:" + System.Text.Encoding.UTF8.GetString(sn));
       ls.Add("机器密码:" + System.Text.Encoding.UTF8.GetString(pwd).Trim());
       ls.Add("开机存档号:" + powerOnPromIndex.ToString());
-      // Printed in base 2 after the "0x" prefix, so 5 shows as "0x101".
-      ls.Add("有效存档标志:0x" + Convert.ToString(promValidFlag, 2));
+      // Printed in base 16 after the "0x" prefix, so 26 shows as "0x1a".
+      ls.Add("有效存档标志:0x" + Convert.ToString(promValidFlag, 16));
       return ls.ToArray();
     }
   }
