@@ -81,8 +81,8 @@ namespace audio485
 		{
 			InVol = new CGain(EInOut.In, 0, 20, -40, 0);
 			//默认低通滤波200
-			Out[2].Xover.Lpf.Fc.Value = (ushort)200;
-			Out[0].Xover.Hpf.Fc.Value = (ushort)2000;
+			Out[2].Xover.Lpf.Fc.Value = 200;
+			Out[0].Xover.Hpf.Fc.Value = 2000;
 			//--------------------字节顺序
 			ushort offset = 0;
 

@@ -29,7 +29,7 @@ namespace audio485
             set
             {
                 tbMax.Text = string.Format("{0}ms", classDelay1.Maximum = value);
-                tb_ms.Maximum = (double)value;
+                tb_ms.Maximum = value;
             }
         }
 
@@ -110,7 +110,7 @@ namespace audio485
             {
                 // Storing _value before moving the slider means the slider handler finds no
                 // change, so setting Value from code does not raise ValueChange.
-                classDelay1.Value = (double)(_value = value);
+                classDelay1.Value = _value = value;
                 display();
             }
         }

@@ -144,7 +144,7 @@ namespace audio485
             {
                 // As in FcH, the draw data is written first, so the gain handler raises no
                 // GainChange when value has at most one decimal.
-                cf_gain.Value = (double)(cx.DataDraws[0].Gain = value);
+                cf_gain.Value = cx.DataDraws[0].Gain = value;
                 cx.ReDraw(true, true, 0);
             }
         }
@@ -187,7 +187,7 @@ namespace audio485
             pb_lpf.IsChecked = !enLpf;
             // Frequencies go into the draw data before the sliders move, so the slider handlers
             // find no change and raise no events.
-            cx.DataDraws[0].Lpf.Fc = (int)fcLpf;
+            cx.DataDraws[0].Lpf.Fc = fcLpf;
             // 有些专家级选项下频率自动开启，否则保存能获取频率
             if (cx.AutoEnabled)
                 cx.DataDraws[0].Lpf.En = fcLpf < ClassXover.MAX_FC;
@@ -203,7 +203,7 @@ namespace audio485
             TypeH = typeHpf;
             pb_hpf.IsEnabled = ShowH;
             pb_hpf.IsChecked = !enHpf;
-            cx.DataDraws[0].Hpf.Fc = (int)fcHpf;
+            cx.DataDraws[0].Hpf.Fc = fcHpf;
             // With AutoEnabled, a filter counts as on unless its frequency sits at the end of the
             // range: MAX_FC for the low-pass, MIN_FC for the high-pass.
             if (cx.AutoEnabled)
@@ -228,9 +228,9 @@ namespace audio485
             nud_lpf.Maximum = nud_hpf.Maximum = ClassXover.MAX_FC;
             nud_lpf.Minimum = nud_hpf.Minimum = ClassXover.MIN_FC;
 
-            foreach (var item1 in menuLpf.Items)
+            foreach (var item in menuLpf.Items)
             {
-                (item1 as MenuItem).Click += (sender, e) =>
+                (item as MenuItem).Click += (sender, e) =>
                 {
                     int index = menuLpf.Items.IndexOf(sender as MenuItem);
                     setMenuSelectIndex(bt_lpf, menuLpf, index);
@@ -241,9 +241,9 @@ namespace audio485
                 };
             }
 
-            foreach (var item1 in menuHpf.Items)
+            foreach (var item in menuHpf.Items)
             {
-                (item1 as MenuItem).Click += (sender, e) =>
+                (item as MenuItem).Click += (sender, e) =>
                 {
                     int index = menuHpf.Items.IndexOf(sender as MenuItem);
                     setMenuSelectIndex(bt_hpf, menuHpf, index);

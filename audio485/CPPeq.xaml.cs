@@ -121,16 +121,16 @@ namespace audio485
                 cp.SetValue(i, q[i], g[i], f[i], e[i], t[i]);
                 a[i] = i;
             }
-            var i2 = FilterIndex;
-            if (i2 > -1)
+            var index = FilterIndex;
+            if (index > -1)
             {
                 // Bounds must match the selected filter's type before updateFilter writes its Q,
                 // or the Q would be clamped.
-                if (t[i2] == 0)
+                if (t[index] == 0)
                     setQmVal();
                 else
                     setQmVal(false);
-                updateFilter(q[i2], g[i2], f[i2], t[i2]);
+                updateFilter(q[index], g[index], f[index], t[index]);
             }
             cp.ReDraw(a);
             restoreCheck();
@@ -246,8 +246,8 @@ namespace audio485
             {
                 // Setting Value here fires ValueChanged again with the clamped value, so this pass
                 // returns to avoid handling the change twice.
-                if (cfQ.Value < cfQ.LBloud) { cfQ.Value = cfQ.LBloud; return; }
-                if (cfQ.Value > cfQ.UBloud) { cfQ.Value = cfQ.UBloud; return; }
+                if (cfQ.Value < cfQ.LBound) { cfQ.Value = cfQ.LBound; return; }
+                if (cfQ.Value > cfQ.UBound) { cfQ.Value = cfQ.UBound; return; }
                 var q = Math.Round(e.NewValue, nudQ.DecimalPlaces);
                 if (q != Math.Round(cp[FilterIndex].Q, nudQ.DecimalPlaces))
                 {
@@ -292,22 +292,20 @@ namespace audio485
         {
             if (de)
             {
-                cfQ.UBloud = cfQ.Maximum;
-                cfQ.LBloud = cfQ.Minimum;
+                cfQ.UBound = cfQ.Maximum;
+                cfQ.LBound = cfQ.Minimum;
             }
             else
             {
                 // LPF and HPF types keep Q within 0.4 to 2, while PEQ uses the full slider range.
-                cfQ.UBloud = 2;
-                cfQ.LBloud = 0.4;
+                cfQ.UBound = 2;
+                cfQ.LBound = 0.4;
             }
         }
 
         private void raiseCh(filterData filter = null)
         {
-            // The cast to object makes this a reference check, so any == operator defined on
-            // filterData is not used.
-            if ((object)filter == null)
+            if (filter == null)
             {
                 var f = FilterIndex;
                 filter = new filterData(f, cp[f].Q, cp[f].G, cp[f].F, FilterType, cp[f].En);

@@ -132,12 +132,12 @@ namespace audio485
             });
             tbConfirmDevicePassword.PasswordChanged += new RoutedEventHandler((sender, e) =>
             {
-                string text1 = tbNewDevicePassword.Password;
+                string newpwd = tbNewDevicePassword.Password;
                 PasswordBox tb = sender as PasswordBox;
-                string text2 = tb.Password;
+                string confirm = tb.Password;
                 // The confirm box is compared only when it changes. Editing the new box afterwards
                 // does not recolour it.
-                tb.Background = text1 != text2 ? Brushes.Red : Brushes.White;
+                tb.Background = newpwd != confirm ? Brushes.Red : Brushes.White;
             });
             btApplyDevicePassword.Click += new RoutedEventHandler((sender, e) =>
             {
@@ -180,10 +180,10 @@ namespace audio485
             });
             tbConfirmControlPassword.PasswordChanged += new RoutedEventHandler((sender, e) =>
             {
-                string text1 = tbNewControlPassword.Password;
+                string newpwd = tbNewControlPassword.Password;
                 PasswordBox tb = sender as PasswordBox;
-                string text2 = tb.Password;
-                tb.Background = text1 != text2 ? Brushes.Red : Brushes.White;
+                string confirm = tb.Password;
+                tb.Background = newpwd != confirm ? Brushes.Red : Brushes.White;
             });
             btApplyControlPassword.Click += new RoutedEventHandler((sender, e) =>
             {
@@ -288,10 +288,10 @@ namespace audio485
             });
             inLimiter.ValueChange += new EventHandler((sender, e) =>
             {
-                Conf.InLimiter.Threshole.Value = (float)inLimiter.Thr;
-                Conf.InLimiter.Release.Value = (float)inLimiter.Rel;
-                Conf.InLimiter.Attack.Value = (float)inLimiter.Att;
-                Conf.InLimiter.Ratio.Value = (float)inLimiter.Rat;
+                Conf.InLimiter.Threshole.Value = inLimiter.Thr;
+                Conf.InLimiter.Release.Value = inLimiter.Rel;
+                Conf.InLimiter.Attack.Value = inLimiter.Att;
+                Conf.InLimiter.Ratio.Value = inLimiter.Rat;
                 Conf.InLimiter.En.Enabled = inLimiter.En;
                 CFrameVele frame = new CFrameVele
                 {
@@ -421,7 +421,7 @@ namespace audio485
             cpOutEQHigh.ValueChange += new EventHandler((sender, e) =>
             {
                 audio10a_sub.filterData f = sender as audio10a_sub.filterData;
-                int i = (int)0;
+                int i = CConfLine612.高;
                 Conf.Out[i].EQ.AllEQ[f.Index].Type.Value = (byte)f.Type;
                 Conf.Out[i].EQ.AllEQ[f.Index].Fc.Value = f.Fc;
                 Conf.Out[i].EQ.AllEQ[f.Index].Gain.Value = f.Gain;
@@ -441,7 +441,7 @@ namespace audio485
             cpOutEQMid.ValueChange += new EventHandler((sender, e) =>
             {
                 audio10a_sub.filterData f = sender as audio10a_sub.filterData;
-                int i = (int)1;
+                int i = CConfLine612.中;
                 Conf.Out[i].EQ.AllEQ[f.Index].Type.Value = (byte)f.Type;
                 Conf.Out[i].EQ.AllEQ[f.Index].Fc.Value = f.Fc;
                 Conf.Out[i].EQ.AllEQ[f.Index].Gain.Value = f.Gain;
@@ -461,7 +461,7 @@ namespace audio485
             cpOutEQLow.ValueChange += new EventHandler((sender, e) =>
             {
                 audio10a_sub.filterData f = sender as audio10a_sub.filterData;
-                int i = (int)2;
+                int i = CConfLine612.低;
                 Conf.Out[i].EQ.AllEQ[f.Index].Type.Value = (byte)f.Type;
                 Conf.Out[i].EQ.AllEQ[f.Index].Fc.Value = f.Fc;
                 Conf.Out[i].EQ.AllEQ[f.Index].Gain.Value = f.Gain;
@@ -480,13 +480,13 @@ namespace audio485
             });
             cpOutLimitHigh.ValueChange += new EventHandler((sender, e) =>
             {
-                int i = (int)0;
+                int i = CConfLine612.高;
                 // The values are read from cPLimiters, not from the sender. That list is filled in
                 // Init, so these handlers rely on Init having run.
-                Conf.Out[i].Limiter.Threshole.Value = (float)cPLimiters[i].Thr;
-                Conf.Out[i].Limiter.Release.Value = (float)cPLimiters[i].Rel;
-                Conf.Out[i].Limiter.Attack.Value = (float)cPLimiters[i].Att;
-                Conf.Out[i].Limiter.Ratio.Value = (float)cPLimiters[i].Rat;
+                Conf.Out[i].Limiter.Threshole.Value = cPLimiters[i].Thr;
+                Conf.Out[i].Limiter.Release.Value = cPLimiters[i].Rel;
+                Conf.Out[i].Limiter.Attack.Value = cPLimiters[i].Att;
+                Conf.Out[i].Limiter.Ratio.Value = cPLimiters[i].Rat;
                 Conf.Out[i].Limiter.En.Enabled = cPLimiters[i].En;
                 CFrameVele frame = new CFrameVele
                 {
@@ -501,11 +501,11 @@ namespace audio485
             });
             cpOutLimitMid.ValueChange += new EventHandler((sender, e) =>
             {
-                int i = (int)1;
-                Conf.Out[i].Limiter.Threshole.Value = (float)cPLimiters[i].Thr;
-                Conf.Out[i].Limiter.Release.Value = (float)cPLimiters[i].Rel;
-                Conf.Out[i].Limiter.Attack.Value = (float)cPLimiters[i].Att;
-                Conf.Out[i].Limiter.Ratio.Value = (float)cPLimiters[i].Rat;
+                int i = CConfLine612.中;
+                Conf.Out[i].Limiter.Threshole.Value = cPLimiters[i].Thr;
+                Conf.Out[i].Limiter.Release.Value = cPLimiters[i].Rel;
+                Conf.Out[i].Limiter.Attack.Value = cPLimiters[i].Att;
+                Conf.Out[i].Limiter.Ratio.Value = cPLimiters[i].Rat;
                 Conf.Out[i].Limiter.En.Enabled = cPLimiters[i].En;
                 CFrameVele frame = new CFrameVele
                 {
@@ -520,11 +520,11 @@ namespace audio485
             });
             cpOutLimitLow.ValueChange += new EventHandler((sender, e) =>
             {
-                int i = (int)2;
-                Conf.Out[i].Limiter.Threshole.Value = (float)cPLimiters[i].Thr;
-                Conf.Out[i].Limiter.Release.Value = (float)cPLimiters[i].Rel;
-                Conf.Out[i].Limiter.Attack.Value = (float)cPLimiters[i].Att;
-                Conf.Out[i].Limiter.Ratio.Value = (float)cPLimiters[i].Rat;
+                int i = CConfLine612.低;
+                Conf.Out[i].Limiter.Threshole.Value = cPLimiters[i].Thr;
+                Conf.Out[i].Limiter.Release.Value = cPLimiters[i].Rel;
+                Conf.Out[i].Limiter.Attack.Value = cPLimiters[i].Att;
+                Conf.Out[i].Limiter.Ratio.Value = cPLimiters[i].Rat;
                 Conf.Out[i].Limiter.En.Enabled = cPLimiters[i].En;
                 CFrameVele frame = new CFrameVele
                 {
@@ -539,7 +539,7 @@ namespace audio485
             });
             cpOutLimitHigh.btFactory.Click += new RoutedEventHandler((sender, e) =>
             {
-                int i = (int)0;
+                int i = CConfLine612.高;
                 DefaultConf.Out[i].Limiter.CopyTo(Conf.Out[i].Limiter);
                 // Release and attack are cut to whole numbers for the control. Threshold and ratio
                 // are passed as they are.
@@ -561,7 +561,7 @@ namespace audio485
             });
             cpOutLimitMid.btFactory.Click += new RoutedEventHandler((sender, e) =>
             {
-                int i = (int)1;
+                int i = CConfLine612.中;
                 DefaultConf.Out[i].Limiter.CopyTo(Conf.Out[i].Limiter);
                 cPLimiters[i].Thr = Conf.Out[i].Limiter.Threshole.Value;
                 cPLimiters[i].Rel = (int)Conf.Out[i].Limiter.Release.Value;
@@ -581,7 +581,7 @@ namespace audio485
             });
             cpOutLimitLow.btFactory.Click += new RoutedEventHandler((sender, e) =>
             {
-                int i = (int)2;
+                int i = CConfLine612.低;
                 DefaultConf.Out[i].Limiter.CopyTo(Conf.Out[i].Limiter);
                 cPLimiters[i].Thr = Conf.Out[i].Limiter.Threshole.Value;
                 cPLimiters[i].Rel = (int)Conf.Out[i].Limiter.Release.Value;
@@ -602,7 +602,7 @@ namespace audio485
 
             cpOutDelayHigh.ValueChange += new EventHandler((sender, e) =>
             {
-                int i = (int)0;
+                int i = CConfLine612.高;
                 Conf.Out[i].Delay.Ms.Value = cPDelays[i].Value;
                 Conf.Out[i].Delay.En.Enabled = cPDelays[i].En;
                 CFrameVele frame = new CFrameVele
@@ -618,7 +618,7 @@ namespace audio485
             });
             cpOutDelayMid.ValueChange += new EventHandler((sender, e) =>
             {
-                int i = (int)1;
+                int i = CConfLine612.中;
                 Conf.Out[i].Delay.Ms.Value = cPDelays[i].Value;
                 Conf.Out[i].Delay.En.Enabled = cPDelays[i].En;
                 CFrameVele frame = new CFrameVele
@@ -634,7 +634,7 @@ namespace audio485
             });
             cpOutDelayLow.ValueChange += new EventHandler((sender, e) =>
             {
-                int i = (int)2;
+                int i = CConfLine612.低;
                 Conf.Out[i].Delay.Ms.Value = cPDelays[i].Value;
                 Conf.Out[i].Delay.En.Enabled = cPDelays[i].En;
                 CFrameVele frame = new CFrameVele
@@ -651,7 +651,7 @@ namespace audio485
 
             cpOutDelayHighNew.ValueChange += new EventHandler((sender, e) =>
             {
-                int i = (int)0;
+                int i = CConfLine612.高;
                 // The new delay controls write the same Conf.Out[i].Delay block as the older ones.
                 // Update feeds both from that one value.
                 Conf.Out[i].Delay.Ms.Value = cPDelaysNew[i].Value;
@@ -669,7 +669,7 @@ namespace audio485
             });
             cpOutDelayMidNew.ValueChange += new EventHandler((sender, e) =>
             {
-                int i = (int)1;
+                int i = CConfLine612.中;
                 Conf.Out[i].Delay.Ms.Value = cPDelaysNew[i].Value;
                 Conf.Out[i].Delay.En.Enabled = cPDelaysNew[i].En;
                 CFrameVele frame = new CFrameVele
@@ -685,7 +685,7 @@ namespace audio485
             });
             cpOutDelayLowNew.ValueChange += new EventHandler((sender, e) =>
             {
-                int i = (int)2;
+                int i = CConfLine612.低;
                 Conf.Out[i].Delay.Ms.Value = cPDelaysNew[i].Value;
                 Conf.Out[i].Delay.En.Enabled = cPDelaysNew[i].En;
                 CFrameVele frame = new CFrameVele

@@ -33,8 +33,8 @@ namespace audio485
         /// <summary>
         /// These are plain properties and do not change Minimum or Maximum.
         /// </summary>
-        public double LBloud { get; set; }
+        public double LBound { get; set; }
 
-        public double UBloud { get; set; }
+        public double UBound { get; set; }
     }
 }

@@ -80,10 +80,10 @@ namespace audio485
             };
             tbConfirmDevicePassword.PasswordChanged += (object sender, RoutedEventArgs e) =>
             {
-                string n1 = tbNewDevicePassword.Password;
+                string newpwd = tbNewDevicePassword.Password;
                 PasswordBox box = sender as PasswordBox;
-                string n2 = box.Password;
-                box.Background = n1 != n2 ? System.Windows.Media.Brushes.Red : System.Windows.Media.Brushes.White;
+                string confirm = box.Password;
+                box.Background = newpwd != confirm ? System.Windows.Media.Brushes.Red : System.Windows.Media.Brushes.White;
             };
             // The password is replaced only when the current one matches and both new entries
             // agree. Otherwise nothing changes and no message is shown.
@@ -119,10 +119,10 @@ namespace audio485
             };
             tbConfirmControlPassword.PasswordChanged += (object sender, RoutedEventArgs e) =>
             {
-                string n1 = tbNewControlPassword.Password;
+                string newpwd = tbNewControlPassword.Password;
                 PasswordBox box = sender as PasswordBox;
-                string n2 = box.Password;
-                box.Background = n1 != n2 ? System.Windows.Media.Brushes.Red : System.Windows.Media.Brushes.White;
+                string confirm = box.Password;
+                box.Background = newpwd != confirm ? System.Windows.Media.Brushes.Red : System.Windows.Media.Brushes.White;
             };
             btApplyControlPassword.Click += (object sender, RoutedEventArgs e) =>
             {
@@ -249,10 +249,10 @@ namespace audio485
             };
             cpLimit.ValueChange += (object sender, EventArgs e) =>
             {
-                Conf.InLimiter.Threshole.Value = (float)cpLimit.Thr;
+                Conf.InLimiter.Threshole.Value = cpLimit.Thr;
                 Conf.InLimiter.Release.Value = cpLimit.Rel;
                 Conf.InLimiter.Attack.Value = cpLimit.Att;
-                Conf.InLimiter.Ratio.Value = (float)cpLimit.Rat;
+                Conf.InLimiter.Ratio.Value = cpLimit.Rat;
                 Conf.InLimiter.En.Enabled = cpLimit.En;
 
                 CFrameVele frame = new CFrameVele()

@@ -145,10 +145,10 @@ namespace audio485
             };
             tbConfirmDevicePassword.PasswordChanged += (sender, e) =>
             {
-                string cfm = tbNewDevicePassword.Password;
+                string newpwd = tbNewDevicePassword.Password;
                 PasswordBox pb = sender as PasswordBox;
-                string pwd = pb.Password;
-                if (cfm != pwd)
+                string confirm = pb.Password;
+                if (newpwd != confirm)
                 {
                     pb.Background = Brushes.Red;
                 }
@@ -209,10 +209,10 @@ namespace audio485
             };
             tbConfirmControlPassword.PasswordChanged += (sender, e) =>
             {
-                string cfm = tbNewControlPassword.Password;
+                string newpwd = tbNewControlPassword.Password;
                 PasswordBox pb = sender as PasswordBox;
-                string pwd = pb.Password;
-                if (cfm != pwd)
+                string confirm = pb.Password;
+                if (newpwd != confirm)
                 {
                     pb.Background = Brushes.Red;
                 }
@@ -560,10 +560,10 @@ namespace audio485
 
             inLimiter.ValueChange += (s, e) =>
             {
-                Conf.InLimiter.Threshole.Value = (float)inLimiter.Thr;
-                Conf.InLimiter.Release.Value = (float)inLimiter.Rel;
-                Conf.InLimiter.Attack.Value = (float)inLimiter.Att;
-                Conf.InLimiter.Ratio.Value = (float)inLimiter.Rat;
+                Conf.InLimiter.Threshole.Value = inLimiter.Thr;
+                Conf.InLimiter.Release.Value = inLimiter.Rel;
+                Conf.InLimiter.Attack.Value = inLimiter.Att;
+                Conf.InLimiter.Ratio.Value = inLimiter.Rat;
                 Conf.InLimiter.En.Enabled = inLimiter.En;
                 CFrameVele frame = new CFrameVele()
                 {
@@ -746,9 +746,9 @@ namespace audio485
             cpOutLimitHigh.ValueChange += (s, e) =>
             {
                 int chl = 0;
-                Conf.Out[chl].Limiter.Threshole.Value = (float)cPLimiters[chl].Thr;
-                Conf.Out[chl].Limiter.Release.Value = (float)cPLimiters[chl].Rel;
-                Conf.Out[chl].Limiter.Attack.Value = (float)cPLimiters[chl].Att;
+                Conf.Out[chl].Limiter.Threshole.Value = cPLimiters[chl].Thr;
+                Conf.Out[chl].Limiter.Release.Value = cPLimiters[chl].Rel;
+                Conf.Out[chl].Limiter.Attack.Value = cPLimiters[chl].Att;
                 Conf.Out[chl].Limiter.Ratio.Value = cPLimiters[chl].Rat;
                 Conf.Out[chl].Limiter.En.Enabled = cPLimiters[chl].En;
                 CFrameVele frame = new CFrameVele()
@@ -766,9 +766,9 @@ namespace audio485
             cpOutLimitMid.ValueChange += (s, e) =>
             {
                 int chl = 1;
-                Conf.Out[chl].Limiter.Threshole.Value = (float)cPLimiters[chl].Thr;
-                Conf.Out[chl].Limiter.Release.Value = (float)cPLimiters[chl].Rel;
-                Conf.Out[chl].Limiter.Attack.Value = (float)cPLimiters[chl].Att;
+                Conf.Out[chl].Limiter.Threshole.Value = cPLimiters[chl].Thr;
+                Conf.Out[chl].Limiter.Release.Value = cPLimiters[chl].Rel;
+                Conf.Out[chl].Limiter.Attack.Value = cPLimiters[chl].Att;
                 Conf.Out[chl].Limiter.Ratio.Value = cPLimiters[chl].Rat;
                 Conf.Out[chl].Limiter.En.Enabled = cPLimiters[chl].En;
                 CFrameVele frame = new CFrameVele()
@@ -785,9 +785,9 @@ namespace audio485
             cpOutLimitLow.ValueChange += (s, e) =>
             {
                 int chl = 2;
-                Conf.Out[chl].Limiter.Threshole.Value = (float)cPLimiters[chl].Thr;
-                Conf.Out[chl].Limiter.Release.Value = (float)cPLimiters[chl].Rel;
-                Conf.Out[chl].Limiter.Attack.Value = (float)cPLimiters[chl].Att;
+                Conf.Out[chl].Limiter.Threshole.Value = cPLimiters[chl].Thr;
+                Conf.Out[chl].Limiter.Release.Value = cPLimiters[chl].Rel;
+                Conf.Out[chl].Limiter.Attack.Value = cPLimiters[chl].Att;
                 Conf.Out[chl].Limiter.Ratio.Value = cPLimiters[chl].Rat;
                 Conf.Out[chl].Limiter.En.Enabled = cPLimiters[chl].En;
                 CFrameVele frame = new CFrameVele()
@@ -865,7 +865,7 @@ namespace audio485
             };
             cpOutDelayHigh.ValueChange += (s, e) =>
             {
-                int chl = 0;
+                int chl = CConfLine806.delay高;
                 Conf.Out[chl].Delay.Ms.Value = cPDelays[chl].Value;
                 Conf.Out[chl].Delay.En.Enabled = cPDelays[chl].En;
                 CFrameVele frame = new CFrameVele()
@@ -883,7 +883,7 @@ namespace audio485
             // box.
             cpOutDelayLow.ValueChange += (s, e) =>
             {
-                int chl = 1;
+                int chl = CConfLine806.delay低;
                 Conf.Out[chl].Delay.Ms.Value = cPDelays[chl].Value;
                 Conf.Out[chl].Delay.En.Enabled = cPDelays[chl].En;
                 CFrameVele frame = new CFrameVele()
@@ -900,7 +900,7 @@ namespace audio485
 
             cpOutDelayHighNew.ValueChange += (s, e) =>
             {
-                int chl = 0;
+                int chl = CConfLine806.delay高;
                 Conf.Out[chl].Delay.Ms.Value = cPDelaysNew[chl].Value;
                 Conf.Out[chl].Delay.En.Enabled = cPDelaysNew[chl].En;
                 CFrameVele frame = new CFrameVele()
@@ -917,7 +917,7 @@ namespace audio485
             // The third column of the CPDelayNew grid edits the input delay, not an output.
             cpOutDelayInputNew.ValueChange += (s, e) =>
             {
-                int chl = 2;
+                int chl = CConfLine806.delay入;
                 Conf.InDelay.Ms.Value = cPDelaysNew[chl].Value;
                 Conf.InDelay.En.Enabled = cPDelaysNew[chl].En;
                 CFrameVele frame = new CFrameVele()
@@ -933,7 +933,7 @@ namespace audio485
             };
             cpOutDelayLowNew.ValueChange += (s, e) =>
             {
-                int chl = 1;
+                int chl = CConfLine806.delay低;
                 Conf.Out[chl].Delay.Ms.Value = cPDelaysNew[chl].Value;
                 Conf.Out[chl].Delay.En.Enabled = cPDelaysNew[chl].En;
                 CFrameVele frame = new CFrameVele()

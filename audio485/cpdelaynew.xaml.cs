@@ -32,7 +32,7 @@ namespace audio485
                 // The slider coerces its value to the new maximum, and the number box gets the
                 // same limit.
                 tbMax.Text = string.Format("{0}ms", classDelay1.Maximum = value);
-                tb_ms.Maximum = (double)value;
+                tb_ms.Maximum = value;
             }
         }
         public string Title
